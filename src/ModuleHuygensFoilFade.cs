@@ -34,13 +34,13 @@ if(HighLogic.LoadedSceneIsFlight&&pausedUT>=0&&fadeStartUT>=0){fadeStartUT+=Plan
 // Migrate older saves that stored EITHER before the mode was exposed.
 bool hasPartAnimation=!string.IsNullOrEmpty(triggerAnimation);if(!sheddingEnabled)triggerMode="Off";else if(triggerMode=="Either"||(triggerMode=="Part"&&!hasPartAnimation))triggerMode=hasPartAnimation?"Part":"Temperature";sheddingEnabled=true;
 // Without an animation, Part cannot fire, so it is not offered.
-if(!hasPartAnimation)foreach(var control in new UI_Control[]{((BaseFieldList)Fields)["triggerMode"].uiControlEditor,((BaseFieldList)Fields)["triggerMode"].uiControlFlight})if(control is UI_ChooseOption options){options.options=new[]{"Temperature","Off"};options.display=new[]{"Temperature","None"};}
+if(!hasPartAnimation)foreach(var control in new UI_Control[]{Fields["triggerMode"].uiControlEditor,Fields["triggerMode"].uiControlFlight})if(control is UI_ChooseOption options){options.options=new[]{"Temperature","Off"};options.display=new[]{"Temperature","None"};}
 UpdateControls();
 if(HighLogic.LoadedSceneIsFlight&&!string.IsNullOrEmpty(triggerAnimation)&&!subscribed){GameEvents.onVesselWasModified.Add(OnVesselModified);subscribed=true;}}
 /// <summary>
 /// Mode changes have no effect once shedding has begun, so the selector is hidden.
 /// </summary>
-void UpdateControls(){bool visible=fadeStartUT<0&&!foilGone;((BaseFieldList)Fields)["triggerMode"].guiActive=visible;((BaseFieldList)Fields)["triggerMode"].guiActiveEditor=visible;}
+void UpdateControls(){bool visible=fadeStartUT<0&&!foilGone;Fields["triggerMode"].guiActive=visible;Fields["triggerMode"].guiActiveEditor=visible;}
 void OnDestroy(){if(subscribed)GameEvents.onVesselWasModified.Remove(OnVesselModified);}
 void OnVesselModified(Vessel changed){if(changed==vessel||(animationSource!=null&&changed==animationSource.vessel)){animationSource=null;nextLookup=0;}}
 Part FindAnimationSource(){
