@@ -84,7 +84,7 @@ if(panels.Count==0)Debug.LogWarning("[CassiniReforged] No releasable Huygens foi
 // Age runs from 0 to 1 over at least one second. At 120 s, 30 s in gives .25.
 float age=foilGone?1:Mathf.Clamp01((float)(((pausedUT>=0?pausedUT:now)-fadeStartUT)/Mathf.Max(1,animationDuration)));
 // Once complete, all panels are hidden and LateUpdate does no further work.
-if(age>=1){foilGone=true;foreach(var oldPanel in panels)oldPanel.Renderer.enabled=false;finalVisualApplied=true;return;}
+if(age>=1){foilGone=true;foreach(var panel in panels)panel.Renderer.enabled=false;finalVisualApplied=true;return;}
 foreach(var panel in panels)AnimatePanel(panel,age);}
 void AnimatePanel(Panel panel,float progress){if(!panel.Renderer.enabled)return;
 if(progress>=panel.ReleaseAt){panel.Renderer.enabled=false;return;}
