@@ -79,7 +79,7 @@ return released>0&&released>=threshold*count;}
 /// </summary>
 bool ShouldTrigger(){bool temperature=!vessel.LandedOrSplashed&&vessel.atmDensity>0&&part.skinTemperature>=triggerTemperature;if(triggerMode=="Temperature")return temperature;return triggerMode=="Part"&&!string.IsNullOrEmpty(triggerAnimation)&&AnimationReached();}
 void LateUpdate(){if(!HighLogic.LoadedSceneIsFlight||!isEnabled||finalVisualApplied||part==null)return;if(foil==null)foil=part.FindModelTransform(foilTransform);if(foil==null||!foil.gameObject.activeInHierarchy)return;double now=Planetarium.GetUniversalTime();if(!foilGone&&fadeStartUT<0){if(vessel==null)return;if(!ShouldTrigger())return;fadeStartUT=now;UpdateControls();}
-if(panels==null){panels=new List<Panel>();properties=new MaterialPropertyBlock();var renderers=foil.GetComponentsInChildren<MeshRenderer>(true);foreach(var renderer in renderers){var panel=Panel.FromRenderer(renderer);if(panel!=null)panels.Add(panel);}
+if(panels==null){panels=new List<Panel>();properties=new MaterialPropertyBlock();foreach(var renderer in foil.GetComponentsInChildren<MeshRenderer>(true)){var panel=Panel.FromRenderer(renderer);if(panel!=null)panels.Add(panel);}
 if(panels.Count==0)Debug.LogWarning("[CassiniReforged] No releasable Huygens foil panels found.");}
 // Age runs from 0 to 1 over at least one second. At 120 s, 30 s in gives .25.
 float age=foilGone?1:Mathf.Clamp01((float)(((pausedUT>=0?pausedUT:now)-fadeStartUT)/Mathf.Max(1,animationDuration)));
